@@ -231,7 +231,7 @@ public class VegasSlots : MonoBehaviour
         {
             if (scatterCountObject.text != scattersLeft.ToString())
                 scatterCountObject.text = scattersLeft.ToString();
-			if (!inBonusGame && tempBonusState == 0)
+			if (!inBonusGame)
 				EngageScatters();
         }
         for (int i = 0; i < reelInfo.Length; i++)
@@ -515,7 +515,7 @@ public class VegasSlots : MonoBehaviour
 	{
 		for (int i = betAmounts.Length - 1; i >= 0; i--)
 		{
-			int tempBet = lineCount * betAmounts[i];
+			int tempBet = linesInfo.lineInfo.Length * betAmounts[i];
 			if (GetCoins() >= tempBet)
 				return i;
 		}
