@@ -99,6 +99,8 @@ public class VegasSlotsTests
         Run(30, () => !slots.spinning);
         Assert.Equal(new[] { 50, 0, 0, 0, 0 }, slots.linesInfo.lineInfo.Select(line => line.winningValue));
         Assert.Equal(1000, Coins);
+        Run(0.5f);
+        Assert.InRange(int.Parse(slots.coinsText.text), 951, 999);
         Run(3);
         Assert.Equal("50", Text(DisplayInfo.FunctionType.TotalWin));
         Assert.Equal("1000", slots.coinsText.text);
@@ -200,18 +202,18 @@ public class VegasSlotsTests
         Assert.Equal("7", slots.scatterCountObject.text);
     }
 
-    void StartBonus(int bonusIcon)
+    void StartBonus(int bonusIcon, params (int index, int id)[] more)
     {
         Start();
         Press(ButtonInfo.FunctionType.Spin);
-        Land(Losing, (1, bonusIcon), (4, bonusIcon), (7, bonusIcon));
+        Land(Losing, new[] { (1, bonusIcon), (4, bonusIcon), (7, bonusIcon) }.Concat(more).ToArray());
         Run(30, () => PlayerPrefs.GetInt("bonusInProgress") == 1);
     }
 
     [Fact]
-    public void Bonus_RunsThatBonusGameThenPaysBonusPayout()
+    public void Bonus_RunsThatBonusGameThenPaysBonusPayoutAndTheFreeSpins()
     {
-        StartBonus(10);
+        StartBonus(10, (2, 9), (5, 9), (8, 9));
         Assert.True(GameObject.Find("ShipsBonusGame(Clone)"));
         Assert.Equal(0, slots.transform.parent.localScale.x);
         Assert.Equal(50, PlayerPrefs.GetInt("bonusPayout"));
@@ -219,6 +221,9 @@ public class VegasSlotsTests
         PlayerPrefs.SetInt("bonusInProgress", 0);
         Run(1);
         Assert.Equal(1, slots.transform.parent.localScale.x);
+        Assert.Equal(950 + 120, Coins);
+        Run(5, () => slots.spinning);
+        Assert.True(slots.spinning);
         Assert.Equal(950 + 120, Coins);
     }
 
