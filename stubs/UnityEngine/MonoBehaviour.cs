@@ -54,9 +54,9 @@ namespace UnityEngine
         {
             if (!routine.MoveNext())
                 done = true;
-            frame = Time.frameCount;
-            if (routine.Current is WaitForSeconds wait)
+            else if (routine.Current is WaitForSeconds wait)
                 resumeAt = Time.time + wait.seconds;
+            frame = Time.frameCount;
         }
 
         // Resumes, once a frame, each coroutine whose yield is over: null after a frame, WaitForSeconds after its time, a Coroutine once it is done.
