@@ -24,7 +24,7 @@ public static class Program
             string said = args[word];
             if (Enum.GetNames<ButtonInfo.FunctionType>().Contains(said))
             {
-                slots.Click(slots.buttonInfo.First(button => button.functionType.ToString() == said).sprite);
+                slots.Click(SlotScene.Button(slots, Enum.Parse<ButtonInfo.FunctionType>(said)));
                 Frame();
             }
             else if (said == "click" && word + 2 < args.Length)
@@ -59,16 +59,16 @@ public static class Program
     static void Frame()
     {
         Host.Frame(FrameLength);
-        foreach (GameObject bonusGame in new[] { slots.shipsBonusGame, slots.mapBonusGame, slots.barrelsBonusGame })
-        {
-            GameObject running = GameObject.Find(bonusGame.name + "(Clone)");
-            if (running && PlayerPrefs.GetInt("bonusInProgress") == 1)
+        if (PlayerPrefs.GetInt("bonusInProgress") == 1)
+            foreach (GameObject bonusGame in new[] { slots.shipsBonusGame, slots.mapBonusGame, slots.barrelsBonusGame })
             {
+                GameObject running = GameObject.Find(bonusGame.name + "(Clone)");
+                if (!running)
+                    continue;
                 Console.WriteLine("  bonus game " + bonusGame.name + " started, the machine hidden (scale " + slots.transform.parent.localScale.x + "); it ends with bonusPayout " + PlayerPrefs.GetInt("bonusPayout"));
                 PlayerPrefs.SetInt("bonusInProgress", 0);
                 UnityEngine.Object.DestroyImmediate(running);
             }
-        }
     }
 
     static void Show(string said)
@@ -91,7 +91,7 @@ public static class Program
             Console.WriteLine("  GUI " + drawn.what + " \"" + drawn.text + "\"" + (drawn.what == "button" ? " at screen point " + Point(new Vector3(drawn.rect.x + drawn.rect.width / 2, Screen.height - drawn.rect.y - drawn.rect.height / 2, 0)) : ""));
         if (SceneManager.loadedScene != null)
             Console.WriteLine("  scene asked for: " + SceneManager.loadedScene);
-        Transform autospin = slots.autospinButton.transform, shop = slots.buttonInfo.First(button => button.functionType == ButtonInfo.FunctionType.GoToShop).sprite.transform;
+        Transform autospin = slots.autospinButton.transform, shop = SlotScene.Button(slots, ButtonInfo.FunctionType.GoToShop).transform;
         Console.WriteLine("  autospin " + (autospin.GetChild(1).gameObject.activeSelf ? "on" : "off") + (slots.autospinButton.interactable ? "" : " (button disabled)")
             + (shop.GetChild(0).gameObject.activeSelf ? ", shop panel open" : ""));
     }

@@ -66,13 +66,12 @@ public static class SlotScene
             button.AddComponent<Collider>();
             return new ButtonInfo { sprite = button, functionType = type };
         }).ToArray();
-        GameObject Button(ButtonInfo.FunctionType type) => slots.buttonInfo.First(button => button.functionType == type).sprite;
-        slots.spinButton = Button(ButtonInfo.FunctionType.Spin).GetComponent<Button>();
-        Make("Spin Icon", new Vector3(0, 0, 0), Button(ButtonInfo.FunctionType.Spin));
-        slots.autospinButton = Button(ButtonInfo.FunctionType.Autospin).GetComponent<Button>();
-        Make("Autospin Off", new Vector3(0, 0, 0), Button(ButtonInfo.FunctionType.Autospin));
-        Make("Autospin On", new Vector3(0, 0, 0), Button(ButtonInfo.FunctionType.Autospin)).SetActive(false);
-        Make("Shop Panel", new Vector3(0, 12, 0), Button(ButtonInfo.FunctionType.GoToShop)).SetActive(false);
+        slots.spinButton = Button(slots, ButtonInfo.FunctionType.Spin).GetComponent<Button>();
+        Make("Spin Icon", new Vector3(0, 0, 0), Button(slots, ButtonInfo.FunctionType.Spin));
+        slots.autospinButton = Button(slots, ButtonInfo.FunctionType.Autospin).GetComponent<Button>();
+        Make("Autospin Off", new Vector3(0, 0, 0), Button(slots, ButtonInfo.FunctionType.Autospin));
+        Make("Autospin On", new Vector3(0, 0, 0), Button(slots, ButtonInfo.FunctionType.Autospin)).SetActive(false);
+        Make("Shop Panel", new Vector3(0, 12, 0), Button(slots, ButtonInfo.FunctionType.GoToShop)).SetActive(false);
         slots.coinsText = new GameObject("Coins").AddComponent<Text>();
         slots.displayInfo = Enum.GetValues<DisplayInfo.FunctionType>().Select(type => new DisplayInfo { functionType = type, textObject = new GameObject(type.ToString()).AddComponent<Text>() }).ToArray();
 
@@ -127,6 +126,9 @@ public static class SlotScene
         slots.payTableImage = new Texture2D { name = "PayTable" };
         return slots;
     }
+
+    // The button that the scene holds for that function.
+    public static GameObject Button(VegasSlots slots, ButtonInfo.FunctionType type) => slots.buttonInfo.First(button => button.functionType == type).sprite;
 
     static GameObject Make(string name, Vector3 localPosition, GameObject parent)
     {

@@ -30,11 +30,9 @@ public class VegasSlotsTests
             Host.Frame(0.02f);
     }
 
-    GameObject Button(ButtonInfo.FunctionType type) => slots.buttonInfo.First(button => button.functionType == type).sprite;
-
     void Press(ButtonInfo.FunctionType type)
     {
-        slots.Click(Button(type));
+        slots.Click(SlotScene.Button(slots, type));
         Host.Frame(0.02f);
     }
 
@@ -124,7 +122,7 @@ public class VegasSlotsTests
     public void Spin_StartsFromARaycastClickAndAVrTouch()
     {
         Start();
-        slots.Click(Camera.main.WorldToScreenPoint(Button(ButtonInfo.FunctionType.Spin).transform.position));
+        slots.Click(Camera.main.WorldToScreenPoint(SlotScene.Button(slots, ButtonInfo.FunctionType.Spin).transform.position));
         Assert.True(slots.spinning);
         Assert.Equal(950, Coins);
         Start(vrEnabled: 1);
@@ -171,7 +169,7 @@ public class VegasSlotsTests
     {
         Start();
         Press(ButtonInfo.FunctionType.Autospin);
-        Assert.True(Button(ButtonInfo.FunctionType.Autospin).transform.GetChild(1).gameObject.activeSelf);
+        Assert.True(SlotScene.Button(slots, ButtonInfo.FunctionType.Autospin).transform.GetChild(1).gameObject.activeSelf);
         Land(Losing);
         Run(30, () => !slots.spinning);
         Run(5, () => slots.spinning);
@@ -279,7 +277,7 @@ public class VegasSlotsTests
         Press(ButtonInfo.FunctionType.Lobby);
         Assert.Equal("Lobby", SceneManager.loadedScene);
         Press(ButtonInfo.FunctionType.GoToShop);
-        Assert.True(Button(ButtonInfo.FunctionType.GoToShop).transform.GetChild(0).gameObject.activeSelf);
+        Assert.True(SlotScene.Button(slots, ButtonInfo.FunctionType.GoToShop).transform.GetChild(0).gameObject.activeSelf);
         Assert.False(slots.autospinButton.interactable);
         Assert.False(slots.spinButton.interactable);
     }
