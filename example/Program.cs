@@ -87,6 +87,8 @@ public static class Program
             Console.WriteLine("  free spins left: " + slots.scatterCountObject.text);
         foreach (GameObject effect in new[] { slots.piratka, slots.pistols, slots.cannons, slots.skulls }.Where(effect => effect.activeSelf))
             Console.WriteLine("  effect showing: " + effect.name);
+        if (slots.coinShower.emission.enabled)
+            Console.WriteLine("  effect showing: coin shower");
         foreach (var drawn in GUI.drawn)
             Console.WriteLine("  GUI " + drawn.what + " \"" + drawn.text + "\"" + (drawn.what == "button" ? " at screen point " + Point(new Vector3(drawn.rect.x + drawn.rect.width / 2, Screen.height - drawn.rect.y - drawn.rect.height / 2, 0)) : ""));
         if (SceneManager.loadedScene != null)

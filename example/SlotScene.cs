@@ -27,7 +27,6 @@ public static class SlotScene
         slots.scatterSize = 3;
         slots.reelInfo = new ReelInfo[0];
 
-        // The reels draw from all icons but the last (Random.Range leaves out its max), so the last is one more normal icon.
         var icons = new (string name, IconInfo.IconType type, int frequency, int two, int three, int four, int five)[]
         {
             ("Skull", IconInfo.IconType.Wild, 2, 0, 10, 50, 200), ("Anchor", IconInfo.IconType.Normal, 0, 0, 5, 20, 50),

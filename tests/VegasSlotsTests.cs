@@ -9,7 +9,7 @@ using Xunit;
 public class VegasSlotsTests
 {
     // Face icons by reel then row (top, middle, bottom), as faceIcons holds them. Icons: 0 Skull (wild), 1 Anchor, 2 Compass (pays two),
-    // 3 Rum, 4 Hook, 5 Barrel, 6 Chest, 7 Parrot, 8 Coin, 9 Map (scatter), 10 Cannon, 11 Rapiere, 12 Pistols (bonus).
+    // 3 Rum, 4 Hook, 5 Barrel, 6 Chest, 7 Parrot, 8 Coin, 9 Map (scatter), 10 Cannon, 11 Rapiere, 12 Pistols (bonus), 13 Ship.
     static readonly int[] Losing = { 1, 3, 4, 5, 6, 7, 1, 3, 4, 5, 6, 7, 1, 3, 4 };
     static readonly int[] ThreeAnchorsInTheMiddle = { 3, 1, 4, 5, 1, 6, 7, 1, 8, 3, 4, 5, 6, 7, 8 };
     VegasSlots slots;
@@ -66,6 +66,8 @@ public class VegasSlotsTests
             }
         Assert.Equal(new[] { "5", "10", "50", "" }, slots.displayInfo.Select(display => display.textObject.text));
         Assert.Equal("730", slots.coinsText.text);
+        Assert.Contains(Enumerable.Range(0, 5).SelectMany(_ => { slots.GenerateNewReels(); return slots.reelInfo.SelectMany(reel => reel.slotOrder).ToArray(); }),
+            slot => slot.ID == slots.iconInfo.Length - 1);
     }
 
     [Theory]
@@ -97,6 +99,7 @@ public class VegasSlotsTests
         Run(30, () => !slots.spinning);
         Assert.Equal(new[] { 50, 0, 0, 0, 0 }, slots.linesInfo.lineInfo.Select(line => line.winningValue));
         Assert.Equal(1000, Coins);
+        Assert.True(slots.coinShower.emission.enabled);
         Run(0.5f);
         Assert.InRange(int.Parse(slots.coinsText.text), 951, 999);
         Run(3);
@@ -233,6 +236,7 @@ public class VegasSlotsTests
         float[] amounts = slots.bonusInfo.winningAmounts;
         slots.RandomArrangement(amounts);
         Assert.Equal(new float[] { 1, 2, 3, 5, 10, 20 }, amounts.OrderBy(amount => amount));
+        Assert.Contains(Enumerable.Range(0, 40), _ => { float[] pair = { 1, 2 }; slots.RandomArrangement(pair); return pair[0] == 1; });
         slots.StartCoroutine(slots.BonusFade());
         Run(1.1f);
         float picked = 0;
@@ -348,6 +352,9 @@ public class VegasSlotsTests
         Land(Losing, (7, 1), (10, 1), (13, 1));
         Assert.Equal(50, slots.linesInfo.lineInfo[0].winningValue);
         Assert.Equal(new[] { 1, 1, 1 }, slots.linesInfo.lineInfo[0].winningIconIDs);
+        slots.StartCoroutine(slots.DisplayWinningEffects());
+        Run(0.8f);
+        Assert.Equal(new[] { false, false, true, true, true }, slots.reelInfo.Select(reel => reel.slotOrder[reel.slotOrder.Length - 2].sprite.transform.GetChild(0).gameObject.activeSelf));
     }
 
     [Fact]

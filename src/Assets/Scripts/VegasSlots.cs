@@ -252,8 +252,8 @@ public class VegasSlots : MonoBehaviour
         csEmittion = coinShower.emission;
         if (!csEmittion.enabled)
             csEmittion.enabled = true;
-        if (csEmittion.enabled == on)
-            csEmittion.enabled = false;
+        if (csEmittion.enabled != on)
+            csEmittion.enabled = on;
         for (int i = 0; i < linesInfo.lineInfo.Length; i++)
             if (!linesInfo.lineInfo[i].winner)
                 linesInfo.lineInfo[i].lineIndicator.GetComponent<Image>().color = new Color(1, 1, 1, 0.2f);
@@ -265,11 +265,11 @@ public class VegasSlots : MonoBehaviour
                     yield return new WaitForSeconds(0.25f);
                     linesInfo.lineInfo[i].lineParent.SetActive(true);
                     yield return new WaitForSeconds(0.5f);
-                    for (int j = 0; j < linesInfo.lineInfo[i].winningIconIDs.Length; reelInfo[j].slotOrder[reelInfo[j].slotOrder.Length - 1 - linesInfo.lineInfo[i].winningIconIDs[j]].sprite.transform.GetChild(0).gameObject.SetActive(true), j++)
-						reelInfo[j].slotOrder[reelInfo[j].slotOrder.Length - 1 - linesInfo.lineInfo[i].winningIconIDs[j]].sprite.transform.GetChild(0).GetComponent<SpriteRenderer>().color = linesInfo.lineInfo[i].thisColor;
+                    for (int j = 0; j < linesInfo.lineInfo[i].winningIconIDs.Length; reelInfo[payoutOrder == PayoutOrder.fromRight ? 4 - j : j].slotOrder[reelInfo[payoutOrder == PayoutOrder.fromRight ? 4 - j : j].slotOrder.Length - 1 - linesInfo.lineInfo[i].winningIconIDs[j]].sprite.transform.GetChild(0).gameObject.SetActive(true), j++)
+						reelInfo[payoutOrder == PayoutOrder.fromRight ? 4 - j : j].slotOrder[reelInfo[payoutOrder == PayoutOrder.fromRight ? 4 - j : j].slotOrder.Length - 1 - linesInfo.lineInfo[i].winningIconIDs[j]].sprite.transform.GetChild(0).GetComponent<SpriteRenderer>().color = linesInfo.lineInfo[i].thisColor;
                     yield return new WaitForSeconds(1);
                     for (int j = 0; j < linesInfo.lineInfo[i].winningIconIDs.Length; j++)
-						reelInfo[j].slotOrder[reelInfo[j].slotOrder.Length - 1 - linesInfo.lineInfo[i].winningIconIDs[j]].sprite.transform.GetChild(0).gameObject.SetActive(false);
+						reelInfo[payoutOrder == PayoutOrder.fromRight ? 4 - j : j].slotOrder[reelInfo[payoutOrder == PayoutOrder.fromRight ? 4 - j : j].slotOrder.Length - 1 - linesInfo.lineInfo[i].winningIconIDs[j]].sprite.transform.GetChild(0).gameObject.SetActive(false);
                     linesInfo.lineInfo[i].lineParent.SetActive(false);
                 }
         }
@@ -290,7 +290,7 @@ public class VegasSlots : MonoBehaviour
         {
 			if (!onlyLines)
 				for (int j = 0; j < line.winningIconIDs.Length; j++)
-					reelInfo[j].slotOrder[reelInfo[j].slotOrder.Length - 1 - line.winningIconIDs[j]].sprite.transform.GetChild(0).gameObject.SetActive(false);
+					reelInfo[payoutOrder == PayoutOrder.fromRight ? 4 - j : j].slotOrder[reelInfo[payoutOrder == PayoutOrder.fromRight ? 4 - j : j].slotOrder.Length - 1 - line.winningIconIDs[j]].sprite.transform.GetChild(0).gameObject.SetActive(false);
             line.lineParent.SetActive(false);
             line.lineIndicator.GetComponent<Image>().color = Color.white;
         }
@@ -1043,7 +1043,7 @@ public class VegasSlots : MonoBehaviour
     {
         for (int i = values.Length - 1; i > 0; i--)
         {
-            int randomIndex = Random.Range(0, i);
+            int randomIndex = Random.Range(0, i + 1);
             float temp = values[i];
             values[i] = values[randomIndex];
             values[randomIndex] = temp;
@@ -1306,7 +1306,7 @@ public class VegasSlots : MonoBehaviour
             GameObject sprite = new GameObject();
             sprite.AddComponent<SpriteRenderer>();
             sprite.name = "First Slot";
-            sprite.GetComponent<SpriteRenderer>().sprite = iconInfo[Random.Range(0, iconInfo.Length - 1)].sprite;
+            sprite.GetComponent<SpriteRenderer>().sprite = iconInfo[Random.Range(0, iconInfo.Length)].sprite;
             sprite.transform.parent = reelInfo[i].reel.transform;
             sprite.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 0));
             sprite.transform.localScale = new Vector3(iconSize, iconSize, 1);
@@ -1343,7 +1343,7 @@ public class VegasSlots : MonoBehaviour
 							{
 								for (; rollCount < 20; rollCount++)
 								{
-									tempID = Random.Range (0, iconInfo.Length - 1);
+									tempID = Random.Range (0, iconInfo.Length);
 									if (iconInfo [tempID].iconType != IconInfo.IconType.Wild && iconInfo [tempID].iconType != IconInfo.IconType.Bonus)
 										break;
 								}
@@ -1354,7 +1354,7 @@ public class VegasSlots : MonoBehaviour
 								for (; rollCount < 20; rollCount++)
 								{
 									bool inList = false;
-									tempID = Random.Range (0, iconInfo.Length - 1);
+									tempID = Random.Range (0, iconInfo.Length);
 									for (int k = currentIconsPerReel - offsetID - 3; k < currentIconsPerReel - offsetID; k++)
 										if (reelInfo [i - 1].slotOrder [k].ID == tempID)
 										{
@@ -1369,7 +1369,7 @@ public class VegasSlots : MonoBehaviour
 							{
 								for (; rollCount < 20; rollCount++)
 								{
-									tempID = Random.Range (0, iconInfo.Length - 1);
+									tempID = Random.Range (0, iconInfo.Length);
 									if (iconInfo [tempID].iconType != IconInfo.IconType.Bonus)
 										break;
 								}
@@ -1379,7 +1379,7 @@ public class VegasSlots : MonoBehaviour
 						{
 							while (rollCount < 20)
 							{
-								tempID = Random.Range (0, iconInfo.Length - 1);
+								tempID = Random.Range (0, iconInfo.Length);
 								float prob = iconInfo [tempID].frequency + 1;
 								float roll = Random.value;
 								if (1 / prob > roll)
@@ -1412,7 +1412,7 @@ public class VegasSlots : MonoBehaviour
 						}
                     }
                     else
-                        tempID = Random.Range(0, iconInfo.Length - 1);
+                        tempID = Random.Range(0, iconInfo.Length);
                     if (!iconsSet)
                         reelInfo[i].slotOrder[j].ID = tempID;
                     if (iconsSet)
