@@ -265,11 +265,11 @@ public class VegasSlots : MonoBehaviour
                     yield return new WaitForSeconds(0.25f);
                     linesInfo.lineInfo[i].lineParent.SetActive(true);
                     yield return new WaitForSeconds(0.5f);
-                    for (int j = 0; j < linesInfo.lineInfo[i].winningIconIDs.Length; reelInfo[payoutOrder == PayoutOrder.fromRight ? 4 - j : j].slotOrder[reelInfo[payoutOrder == PayoutOrder.fromRight ? 4 - j : j].slotOrder.Length - 1 - linesInfo.lineInfo[i].winningIconIDs[j]].sprite.transform.GetChild(0).gameObject.SetActive(true), j++)
-						reelInfo[payoutOrder == PayoutOrder.fromRight ? 4 - j : j].slotOrder[reelInfo[payoutOrder == PayoutOrder.fromRight ? 4 - j : j].slotOrder.Length - 1 - linesInfo.lineInfo[i].winningIconIDs[j]].sprite.transform.GetChild(0).GetComponent<SpriteRenderer>().color = linesInfo.lineInfo[i].thisColor;
+                    for (int j = 0; j < linesInfo.lineInfo[i].winningIconIDs.Length; WinningReel(j).slotOrder[WinningReel(j).slotOrder.Length - 1 - linesInfo.lineInfo[i].winningIconIDs[j]].sprite.transform.GetChild(0).gameObject.SetActive(true), j++)
+						WinningReel(j).slotOrder[WinningReel(j).slotOrder.Length - 1 - linesInfo.lineInfo[i].winningIconIDs[j]].sprite.transform.GetChild(0).GetComponent<SpriteRenderer>().color = linesInfo.lineInfo[i].thisColor;
                     yield return new WaitForSeconds(1);
                     for (int j = 0; j < linesInfo.lineInfo[i].winningIconIDs.Length; j++)
-						reelInfo[payoutOrder == PayoutOrder.fromRight ? 4 - j : j].slotOrder[reelInfo[payoutOrder == PayoutOrder.fromRight ? 4 - j : j].slotOrder.Length - 1 - linesInfo.lineInfo[i].winningIconIDs[j]].sprite.transform.GetChild(0).gameObject.SetActive(false);
+						WinningReel(j).slotOrder[WinningReel(j).slotOrder.Length - 1 - linesInfo.lineInfo[i].winningIconIDs[j]].sprite.transform.GetChild(0).gameObject.SetActive(false);
                     linesInfo.lineInfo[i].lineParent.SetActive(false);
                 }
         }
@@ -284,13 +284,19 @@ public class VegasSlots : MonoBehaviour
         displayWinningEffects = false;
     }
 
+    // A line's winning icons are stored from its first reel, or from the fifth when payouts count from the right.
+    ReelInfo WinningReel(int j)
+    {
+        return reelInfo[payoutOrder == PayoutOrder.fromRight ? 4 - j : j];
+    }
+
     public void HideLines(bool onlyLines)
     {
         foreach(LineInfo line in linesInfo.lineInfo)
         {
 			if (!onlyLines)
 				for (int j = 0; j < line.winningIconIDs.Length; j++)
-					reelInfo[payoutOrder == PayoutOrder.fromRight ? 4 - j : j].slotOrder[reelInfo[payoutOrder == PayoutOrder.fromRight ? 4 - j : j].slotOrder.Length - 1 - line.winningIconIDs[j]].sprite.transform.GetChild(0).gameObject.SetActive(false);
+					WinningReel(j).slotOrder[WinningReel(j).slotOrder.Length - 1 - line.winningIconIDs[j]].sprite.transform.GetChild(0).gameObject.SetActive(false);
             line.lineParent.SetActive(false);
             line.lineIndicator.GetComponent<Image>().color = Color.white;
         }
