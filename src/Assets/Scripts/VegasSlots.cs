@@ -1205,7 +1205,7 @@ public class VegasSlots : MonoBehaviour
 
     public void LineVisuals(int ID)
     {
-        LineRenderer firstLR = (LineRenderer)linesInfo.lineInfo[ID].lineParent.GetComponent(typeof(LineRenderer));
+        LineRenderer firstLR = linesInfo.lineInfo[ID].lineParent.GetComponent<LineRenderer>();
         firstLR.SetPosition(0, linesInfo.lineInfo[ID].lineBoxPosition + new Vector3(0.5f, 0, -0.5f));
         firstLR.SetPosition(1, linePositions[linesInfo.lineInfo[ID].lineNumbers[0]]);
         firstLR.startWidth = linesInfo.lineWidth;
@@ -1217,7 +1217,7 @@ public class VegasSlots : MonoBehaviour
             Transform childTransform = null;
             childTransform = linesInfo.lineInfo[ID].lineParent.transform.GetChild(i);
             childTransform.GetComponent<Renderer>().material = parentTransform.gameObject.GetComponent<Renderer>().sharedMaterial;
-            LineRenderer tempLR = (LineRenderer)childTransform.GetComponent(typeof(LineRenderer));
+            LineRenderer tempLR = childTransform.GetComponent<LineRenderer>();
             tempLR.SetPosition(0, linePositions[linesInfo.lineInfo[ID].lineNumbers[i]]);
             tempLR.startWidth = linesInfo.lineWidth;
             tempLR.endWidth = linesInfo.lineWidth;
@@ -1239,7 +1239,7 @@ public class VegasSlots : MonoBehaviour
 
     public void ReverseLineVisuals(int ID)
     {
-        LineRenderer firstLR = (LineRenderer)linesInfo.lineInfo[ID].lineParent.GetComponent(typeof(LineRenderer));
+        LineRenderer firstLR = linesInfo.lineInfo[ID].lineParent.GetComponent<LineRenderer>();
         firstLR.SetPosition(0, linesInfo.lineInfo[ID].lineBoxPosition - new Vector3(0.5f, 0, -0.5f));
         firstLR.SetPosition(1, linePositions[linesInfo.lineInfo[ID].lineNumbers[4]]);
         firstLR.startWidth = linesInfo.lineWidth;
@@ -1251,7 +1251,7 @@ public class VegasSlots : MonoBehaviour
             Transform childTransform = null;
             childTransform = linesInfo.lineInfo[ID].lineParent.transform.GetChild(i);
             childTransform.GetComponent<Renderer>().sharedMaterial = parentTransform.GetComponent<Renderer>().sharedMaterial;
-            LineRenderer tempLR = (LineRenderer)childTransform.GetComponent(typeof(LineRenderer));
+            LineRenderer tempLR = childTransform.GetComponent<LineRenderer>();
             tempLR.SetPosition(0, linePositions[linesInfo.lineInfo[ID].lineNumbers[i]]);
             tempLR.startWidth = linesInfo.lineWidth;
             tempLR.endWidth = linesInfo.lineWidth;
