@@ -243,7 +243,6 @@ public class VegasSlots : MonoBehaviour
 
     public IEnumerator DisplayWinningEffects()
     {
-        bool on = true;
 		if (displayWinningEffects)
 			yield break;
         displayWinningEffects = true;
@@ -252,8 +251,6 @@ public class VegasSlots : MonoBehaviour
         csEmittion = coinShower.emission;
         if (!csEmittion.enabled)
             csEmittion.enabled = true;
-        if (csEmittion.enabled != on)
-            csEmittion.enabled = on;
         for (int i = 0; i < linesInfo.lineInfo.Length; i++)
             if (!linesInfo.lineInfo[i].winner)
                 linesInfo.lineInfo[i].lineIndicator.GetComponent<Image>().color = new Color(1, 1, 1, 0.2f);
@@ -413,14 +410,13 @@ public class VegasSlots : MonoBehaviour
 			yield return null;
 			t += Time.deltaTime / tempTime;
 		}
-		float angle = 0;
-		spinButton.transform.localEulerAngles = new Vector3 (spinButton.transform.localEulerAngles.x, spinButton.transform.localEulerAngles.y, angle);
+		spinButton.transform.localEulerAngles = new Vector3 (spinButton.transform.localEulerAngles.x, spinButton.transform.localEulerAngles.y, 0);
     }
 
     public void Click(Vector3 position)
     {
         Ray ray = Camera.main.ScreenPointToRay(position);
-        RaycastHit hit = new RaycastHit();
+        RaycastHit hit;
         Debug.DrawRay(ray.origin, ray.direction, Color.red, 20, true);
         if (Physics.Raycast(ray, out hit, 100000))
         {
@@ -476,7 +472,7 @@ public class VegasSlots : MonoBehaviour
     public void ClickBonus(Vector3 position)
     {
         Ray ray = bonusInfo.bonusCamera.ScreenPointToRay(position);
-        RaycastHit hit = new RaycastHit();
+        RaycastHit hit;
         if (Physics.Raycast(ray, out hit, 100))
             if (hit.transform.tag == "Item")
             {
@@ -646,8 +642,7 @@ public class VegasSlots : MonoBehaviour
 				scatterCounter++;
 			if (i == faceIcons.Length - 1 && scatterCounter >= 3)
 			{
-				int prerange = scatterCounter - 2;
-				tempScatter = scatterCounter * prerange;
+				tempScatter = scatterCounter * (scatterCounter - 2);
 			}
 			if (iconInfo[faceIcons[i]].iconType == IconInfo.IconType.Bonus)
 			{
@@ -684,7 +679,6 @@ public class VegasSlots : MonoBehaviour
 						if (iconInfo[faceIcons[linesInfo.lineInfo[i].lineNumbers[w]]].iconType == IconInfo.IconType.Normal)
 						{
 							payout.ID = faceIcons[linesInfo.lineInfo[i].lineNumbers[w]];
-							w = 4;
 							break;
 						}
 						else
@@ -700,7 +694,6 @@ public class VegasSlots : MonoBehaviour
 							if (iconInfo[faceIcons[linesInfo.lineInfo[i].lineNumbers[w]]].iconType == IconInfo.IconType.Bonus || iconInfo[faceIcons[linesInfo.lineInfo[i].lineNumbers[w]]].iconType == IconInfo.IconType.Scatter)
 						{
 							payout.ID = faceIcons[linesInfo.lineInfo[i].lineNumbers[0]];
-							w = 4;
 							break;
 						}
 					}
@@ -715,7 +708,6 @@ public class VegasSlots : MonoBehaviour
 						{
 							if (iconInfo[faceIcons[linesInfo.lineInfo[i].lineNumbers[w + 1]]].iconType != IconInfo.IconType.Wild)
 							{
-								w = 4;
 								break;
 							}
 						}
@@ -732,7 +724,6 @@ public class VegasSlots : MonoBehaviour
 						if (iconInfo[faceIcons[linesInfo.lineInfo[i].lineNumbers[w]]].iconType == IconInfo.IconType.Normal)
 						{
 							payout.ID = faceIcons[linesInfo.lineInfo[i].lineNumbers[w]];
-							w = 0;
 							break;
 						}
 						else
@@ -748,7 +739,6 @@ public class VegasSlots : MonoBehaviour
 							if (iconInfo[faceIcons[linesInfo.lineInfo[i].lineNumbers[w]]].iconType == IconInfo.IconType.Bonus || iconInfo[faceIcons[linesInfo.lineInfo[i].lineNumbers[w]]].iconType == IconInfo.IconType.Scatter)
 						{
 							payout.ID = faceIcons[linesInfo.lineInfo[i].lineNumbers[4]];
-							w = 0;
 							break;
 						}
 					}
@@ -763,7 +753,6 @@ public class VegasSlots : MonoBehaviour
 						{
 							if (iconInfo[faceIcons[linesInfo.lineInfo[i].lineNumbers[w - 1]]].iconType != IconInfo.IconType.Wild)
 							{
-								w = 0;
 								break;
 							}
 						}
@@ -1179,14 +1168,10 @@ public class VegasSlots : MonoBehaviour
 
     public void GenerateNewLine()
     {
-        GameObject tempLine;
-        if (lines)
-            tempLine = lines;
-        else
+        if (!lines)
         {
-            tempLine = new GameObject();
-            tempLine.name = "LineManager";
-            lines = tempLine;
+            lines = new GameObject();
+            lines.name = "LineManager";
         }
         GameObject newLine = new GameObject();
         newLine.AddComponent<LineRenderer>();
@@ -1210,12 +1195,10 @@ public class VegasSlots : MonoBehaviour
         firstLR.SetPosition(1, linePositions[linesInfo.lineInfo[ID].lineNumbers[0]]);
         firstLR.startWidth = linesInfo.lineWidth;
         firstLR.endWidth = linesInfo.lineWidth;
-        Transform parentTransform = null;
-        parentTransform = linesInfo.lineInfo[ID].lineParent.transform;
+        Transform parentTransform = linesInfo.lineInfo[ID].lineParent.transform;
         for (int i = 0; i < 5; i++)
         {
-            Transform childTransform = null;
-            childTransform = linesInfo.lineInfo[ID].lineParent.transform.GetChild(i);
+            Transform childTransform = linesInfo.lineInfo[ID].lineParent.transform.GetChild(i);
             childTransform.GetComponent<Renderer>().material = parentTransform.gameObject.GetComponent<Renderer>().sharedMaterial;
             LineRenderer tempLR = childTransform.GetComponent<LineRenderer>();
             tempLR.SetPosition(0, linePositions[linesInfo.lineInfo[ID].lineNumbers[i]]);
@@ -1244,12 +1227,10 @@ public class VegasSlots : MonoBehaviour
         firstLR.SetPosition(1, linePositions[linesInfo.lineInfo[ID].lineNumbers[4]]);
         firstLR.startWidth = linesInfo.lineWidth;
         firstLR.endWidth = linesInfo.lineWidth;
-        Transform parentTransform = null;
-        parentTransform = linesInfo.lineInfo[ID].lineParent.transform;
+        Transform parentTransform = linesInfo.lineInfo[ID].lineParent.transform;
         for (int i = 4; i > -1; i--)
         {
-            Transform childTransform = null;
-            childTransform = linesInfo.lineInfo[ID].lineParent.transform.GetChild(i);
+            Transform childTransform = linesInfo.lineInfo[ID].lineParent.transform.GetChild(i);
             childTransform.GetComponent<Renderer>().sharedMaterial = parentTransform.GetComponent<Renderer>().sharedMaterial;
             LineRenderer tempLR = childTransform.GetComponent<LineRenderer>();
             tempLR.SetPosition(0, linePositions[linesInfo.lineInfo[ID].lineNumbers[i]]);
