@@ -1207,14 +1207,10 @@ public class VegasSlots : MonoBehaviour
             if (i < 4)
             {
                 tempLR.SetPosition(1, linePositions[linesInfo.lineInfo[ID].lineNumbers[i + 1]]);
-                tempLR.startWidth = linesInfo.lineWidth;
-                tempLR.endWidth = linesInfo.lineWidth;
             }
             else
             {
                 tempLR.SetPosition(1, linePositions[linesInfo.lineInfo[ID].lineNumbers[i]] + new Vector3(5, 0, -0.5f));
-                tempLR.startWidth = linesInfo.lineWidth;
-                tempLR.endWidth = linesInfo.lineWidth;
             }
             parentTransform = childTransform;
         }
@@ -1239,14 +1235,10 @@ public class VegasSlots : MonoBehaviour
             if (i > 0)
             {
                 tempLR.SetPosition(1, linePositions[linesInfo.lineInfo[ID].lineNumbers[i - 1]]);
-                tempLR.startWidth = linesInfo.lineWidth;
-                tempLR.endWidth = linesInfo.lineWidth;
             }
             else
             {
                 tempLR.SetPosition(1, linePositions[linesInfo.lineInfo[ID].lineNumbers[i]] - new Vector3(5, 0, -0.5f));
-                tempLR.startWidth = linesInfo.lineWidth;
-                tempLR.endWidth = linesInfo.lineWidth;
             }
             parentTransform = childTransform;
         }
