@@ -262,8 +262,11 @@ public class VegasSlots : MonoBehaviour
                     yield return new WaitForSeconds(0.25f);
                     linesInfo.lineInfo[i].lineParent.SetActive(true);
                     yield return new WaitForSeconds(0.5f);
-                    for (int j = 0; j < linesInfo.lineInfo[i].winningIconIDs.Length; WinningReel(j).slotOrder[WinningReel(j).slotOrder.Length - 1 - linesInfo.lineInfo[i].winningIconIDs[j]].sprite.transform.GetChild(0).gameObject.SetActive(true), j++)
+                    for (int j = 0; j < linesInfo.lineInfo[i].winningIconIDs.Length; j++)
+                    {
 						WinningReel(j).slotOrder[WinningReel(j).slotOrder.Length - 1 - linesInfo.lineInfo[i].winningIconIDs[j]].sprite.transform.GetChild(0).GetComponent<SpriteRenderer>().color = linesInfo.lineInfo[i].thisColor;
+						WinningReel(j).slotOrder[WinningReel(j).slotOrder.Length - 1 - linesInfo.lineInfo[i].winningIconIDs[j]].sprite.transform.GetChild(0).gameObject.SetActive(true);
+                    }
                     yield return new WaitForSeconds(1);
                     for (int j = 0; j < linesInfo.lineInfo[i].winningIconIDs.Length; j++)
 						WinningReel(j).slotOrder[WinningReel(j).slotOrder.Length - 1 - linesInfo.lineInfo[i].winningIconIDs[j]].sprite.transform.GetChild(0).gameObject.SetActive(false);
@@ -1030,8 +1033,12 @@ public class VegasSlots : MonoBehaviour
 			bonusInfo.bonusBackground.GetComponent<AudioSource>().clip = audioInfo [5].audioClip;
 			bonusInfo.bonusBackground.GetComponent<AudioSource>().Play ();
 		}
-        for (int j = 0; j < bonusInfo.bonusItemInfo.Length; bonusInfo.bonusItemInfo[j].@object.GetComponent<Collider>().enabled = true, bonusInfo.bonusItemInfo[j].@object.GetComponent<BonusObjectValue>().Value = bonusInfo.winningAmounts[j] * betAmounts[currentBet], j++)
-            bonusInfo.bonusItemInfo[j].@object.GetComponent<Renderer>().enabled = true; 
+        for (int j = 0; j < bonusInfo.bonusItemInfo.Length; j++)
+        {
+            bonusInfo.bonusItemInfo[j].@object.GetComponent<Renderer>().enabled = true;
+            bonusInfo.bonusItemInfo[j].@object.GetComponent<Collider>().enabled = true;
+            bonusInfo.bonusItemInfo[j].@object.GetComponent<BonusObjectValue>().Value = bonusInfo.winningAmounts[j] * betAmounts[currentBet];
+        }
     }
     
     public void RandomArrangement(float[] values)
@@ -1058,11 +1065,18 @@ public class VegasSlots : MonoBehaviour
     {
         picks = 0;
         bonusInfo.bonusInfoParent.SetActive(false);
-        for (int i = 0; i < bonusInfo.bonusItemInfo.Length; bonusInfo.bonusItemInfo[i].@object.GetComponent<Collider>().enabled = false, bonusInfo.bonusItemInfo[i].@object.GetComponent<BonusObjectValue>().displayValue = true, i++)
+        for (int i = 0; i < bonusInfo.bonusItemInfo.Length; i++)
+        {
             bonusInfo.bonusItemInfo[i].@object.GetComponent<Renderer>().enabled = false;
+            bonusInfo.bonusItemInfo[i].@object.GetComponent<Collider>().enabled = false;
+            bonusInfo.bonusItemInfo[i].@object.GetComponent<BonusObjectValue>().displayValue = true;
+        }
         yield return new WaitForSeconds(2);
-        for (int i = 0; i < bonusInfo.bonusItemInfo.Length; bonusInfo.bonusItemInfo[i].valueOpacity = 0, i++)
+        for (int i = 0; i < bonusInfo.bonusItemInfo.Length; i++)
+        {
             bonusInfo.bonusItemInfo[i].@object.GetComponent<BonusObjectValue>().displayValue = false;
+            bonusInfo.bonusItemInfo[i].valueOpacity = 0;
+        }
 		if (bonusInfo.bonusBackground.GetComponent<Animation>()["BonusEnd"])
 			bonusInfo.bonusBackground.GetComponent<Animation>().Play("BonusEnd");
 		if (audioInfo.Length > 7)
