@@ -217,7 +217,7 @@ public class VegasSlots : MonoBehaviour
         if (spinning)
         {
 			curSpinSpeed = Mathf.Lerp (curSpinSpeed, spinSpeed, Time.deltaTime);
-			for (int i = 0; i < 5; i++)
+			for (int i = 0; i < reelInfo.Length; i++)
             {
                 if (reelInfo[i].spinning)
                     reelInfo[i].reel.transform.localPosition = new Vector3(reelInfo[i].reel.transform.localPosition.x,
@@ -564,7 +564,7 @@ public class VegasSlots : MonoBehaviour
 					line.winningIconIDs = new int[0];
 				CalculatePayout ();
 				spinning = true;
-				for (int i = 0; i < 5; i++)
+				for (int i = 0; i < reelInfo.Length; i++)
 				{
 					reelInfo [i].spinning = true;
 					reelInfo [i].reel.GetComponent<AudioSource> ().volume = audioInfo [1].audioVolume;
@@ -1163,7 +1163,7 @@ public class VegasSlots : MonoBehaviour
 
     public void GenerateLineInfo()
     {
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < reelInfo.Length; i++)
             for (int j = 0; j < 3; j ++)
 				linePositions[i * 3 + j] = (reelInfo[i].slotOrder[reelInfo[i].slotOrder.Length - 1 - j].sprite.transform.position + new Vector3(reelInfo[i].slotOrder[reelInfo[i].slotOrder.Length - 1 - j].size.x / 2, 
 					0, -0.5f));
@@ -1261,7 +1261,7 @@ public class VegasSlots : MonoBehaviour
     public void UpdateAmountOfReels()
     {
         System.Array.Resize<ReelInfo>(ref reelInfo, 5);
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < reelInfo.Length; i++)
         {
             reelInfo[i] = new ReelInfo();
             reelInfo[i].reel = new GameObject();
