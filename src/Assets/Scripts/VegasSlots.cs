@@ -90,7 +90,7 @@ public class VegasSlots : MonoBehaviour
     float fadeValue = 1;
     int picks = 0;
     bool touching = false;
-    ParticleSystem.EmissionModule csEmittion;
+    ParticleSystem.EmissionModule coinShowerEmission;
     bool displayWinningEffects = false;
     float originalScale;
 
@@ -156,8 +156,8 @@ public class VegasSlots : MonoBehaviour
 
 		scatterObject.SetActive(false);
         bonusInfo.bonusInfoParent.SetActive(false);
-        csEmittion = coinShower.emission;
-        csEmittion.enabled = false;
+        coinShowerEmission = coinShower.emission;
+        coinShowerEmission.enabled = false;
         maxBet = betAmounts.Length - 1;
         GenerateNewReels();
         for (int i = 0; i < reelInfo.Length; i++)
@@ -248,9 +248,9 @@ public class VegasSlots : MonoBehaviour
         displayWinningEffects = true;
         GetComponent<AudioSource>().Stop();
         gameObject.GetComponent<AudioSource>().PlayOneShot(winSound);
-        csEmittion = coinShower.emission;
-        if (!csEmittion.enabled)
-            csEmittion.enabled = true;
+        coinShowerEmission = coinShower.emission;
+        if (!coinShowerEmission.enabled)
+            coinShowerEmission.enabled = true;
         for (int i = 0; i < linesInfo.lineInfo.Length; i++)
             if (!linesInfo.lineInfo[i].winner)
                 linesInfo.lineInfo[i].lineIndicator.GetComponent<Image>().color = new Color(1, 1, 1, 0.2f);
@@ -548,8 +548,8 @@ public class VegasSlots : MonoBehaviour
 				effectsTimer = 0;
 				totalPayout = 0;
 				HideWinningEffects();
-				csEmittion = coinShower.emission;
-				csEmittion.enabled = false;
+				coinShowerEmission = coinShower.emission;
+				coinShowerEmission.enabled = false;
 				DarkenButtons ();
 				UpdateText ();
 				if (audioInfo.Length > 0)
@@ -1017,8 +1017,8 @@ public class VegasSlots : MonoBehaviour
         yield return new WaitForSeconds(1);
         tempBonusState = 0;
         HideWinningEffects();
-        csEmittion = coinShower.emission;
-        csEmittion.enabled = false;
+        coinShowerEmission = coinShower.emission;
+        coinShowerEmission.enabled = false;
         for (int j = 0; j < linesInfo.lineInfo.Length; j++)
             linesInfo.lineInfo[j].lineParent.SetActive(false);
         fadeValue = 0;
@@ -1411,8 +1411,8 @@ public class VegasSlots : MonoBehaviour
                     if (iconsSet)
                         if (j < 3)
                         {
-                            int offsetVar = Mathf.Abs(j - 2);
-							reelInfo[i].slotOrder[j].ID = prevFaceIcons[i * 3 + offsetVar];
+                            int faceRow = Mathf.Abs(j - 2);
+							reelInfo[i].slotOrder[j].ID = prevFaceIcons[i * 3 + faceRow];
                         }
                         else
                             reelInfo[i].slotOrder[j].ID = tempID;
