@@ -844,7 +844,7 @@ public class VegasSlots : MonoBehaviour
 					}
 				}
 			if (!wildWinner)
-				wildWinner = (wild ? linesInfo.lineInfo[i].winner : wild);
+				wildWinner = wild && linesInfo.lineInfo[i].winner;
 		}
 	}
 
