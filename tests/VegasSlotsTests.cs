@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// The jobs of shared/JOBS.md through the example's scene and the stand-in's frame loop, then the payout rules under them.
+// Each of the slot machine's jobs through the example's scene and the stand-in's frame loop, then the payout rules under them.
 public class VegasSlotsTests
 {
     // Face icons by reel then row (top, middle, bottom), as faceIcons holds them. Icons: 0 Skull (wild), 1 Anchor, 2 Compass (pays two),
