@@ -264,12 +264,12 @@ public class VegasSlots : MonoBehaviour
                     yield return new WaitForSeconds(0.5f);
                     for (int j = 0; j < linesInfo.lineInfo[i].winningIconIDs.Length; j++)
                     {
-						WinningReel(j).slotOrder[WinningReel(j).slotOrder.Length - 1 - linesInfo.lineInfo[i].winningIconIDs[j]].sprite.transform.GetChild(0).GetComponent<SpriteRenderer>().color = linesInfo.lineInfo[i].thisColor;
-						WinningReel(j).slotOrder[WinningReel(j).slotOrder.Length - 1 - linesInfo.lineInfo[i].winningIconIDs[j]].sprite.transform.GetChild(0).gameObject.SetActive(true);
+						WinningSlot(linesInfo.lineInfo[i], j).sprite.transform.GetChild(0).GetComponent<SpriteRenderer>().color = linesInfo.lineInfo[i].thisColor;
+						WinningSlot(linesInfo.lineInfo[i], j).sprite.transform.GetChild(0).gameObject.SetActive(true);
                     }
                     yield return new WaitForSeconds(1);
                     for (int j = 0; j < linesInfo.lineInfo[i].winningIconIDs.Length; j++)
-						WinningReel(j).slotOrder[WinningReel(j).slotOrder.Length - 1 - linesInfo.lineInfo[i].winningIconIDs[j]].sprite.transform.GetChild(0).gameObject.SetActive(false);
+						WinningSlot(linesInfo.lineInfo[i], j).sprite.transform.GetChild(0).gameObject.SetActive(false);
                     linesInfo.lineInfo[i].lineParent.SetActive(false);
                 }
         }
@@ -284,10 +284,11 @@ public class VegasSlots : MonoBehaviour
         displayWinningEffects = false;
     }
 
-    // A line's winning icons are stored from its first reel, or from the fifth when payouts count from the right.
-    ReelInfo WinningReel(int j)
+    // The slot of a line's jth winning icon: the icons are stored from its first reel, or from the fifth when payouts count from the right.
+    SlotInfo WinningSlot(LineInfo line, int j)
     {
-        return reelInfo[payoutOrder == PayoutOrder.fromRight ? 4 - j : j];
+        ReelInfo reel = reelInfo[payoutOrder == PayoutOrder.fromRight ? 4 - j : j];
+        return reel.slotOrder[reel.slotOrder.Length - 1 - line.winningIconIDs[j]];
     }
 
     public void HideLines(bool onlyLines)
@@ -296,7 +297,7 @@ public class VegasSlots : MonoBehaviour
         {
 			if (!onlyLines)
 				for (int j = 0; j < line.winningIconIDs.Length; j++)
-					WinningReel(j).slotOrder[WinningReel(j).slotOrder.Length - 1 - line.winningIconIDs[j]].sprite.transform.GetChild(0).gameObject.SetActive(false);
+					WinningSlot(line, j).sprite.transform.GetChild(0).gameObject.SetActive(false);
             line.lineParent.SetActive(false);
             line.lineIndicator.GetComponent<Image>().color = Color.white;
         }
@@ -872,10 +873,7 @@ public class VegasSlots : MonoBehaviour
 					int i = 0;
 					while (i < line.winningIconIDs.Length)
 					{
-						if (payoutOrder == PayoutOrder.automatically)
-							reelInfo [i].slotOrder [reelInfo [i].slotOrder.Length - 1 - line.winningIconIDs [i]].canAnimate = true;
-						if (payoutOrder == PayoutOrder.fromRight)
-							reelInfo [4 - i].slotOrder [reelInfo [4 - i].slotOrder.Length - 1 - line.winningIconIDs [i]].canAnimate = true;
+						WinningSlot(line, i).canAnimate = true;
 						i++;
 					}
 				}
